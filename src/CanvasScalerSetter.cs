@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+public enum ResolutionType {NONE = 0, RT_X_V, RT_9_16, RT_3_4, RT_2_3, RT_16_9, RT_4_3, RT_3_2, RT_X}
+
 public class CanvasScalerSetter : MonoBehaviour
 {
 	private CanvasScaler canvasScaler;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Purchasing;
 using System.Linq;
 
 
@@ -1436,35 +1435,5 @@ public class ModulesController : MonoBehaviour
 			// Restores the long first-build look-ahead for the new level.
 			visibleModulesNum = 30;
 		}
-	}
-}
-
-public class Combination_2					// class for 2 setting stages
-{
-	public int[] nums {get;set;}    
-
-	public Combination_2(int first, int second)    
-	{  
-		nums= new int[] {first, second};  
-	}
-}
-
-public class Combination_3					// class for 3 setting stages
-{
-	public int[] nums {get;set;}    
-	
-	public Combination_3(int first, int second, int third)    
-	{  
-		nums= new int[] {first, second, third};  
-	}
-}
-
-public class Combination_4						// class for 4 setting stages
-{
-	public int[] nums {get;set;}    
-	
-	public Combination_4(int first, int second, int third, int fourth)    
-	{  
-		nums= new int[] {first, second, third, fourth};  
 	}
 }

@@ -382,9 +382,9 @@ public class PaperplaneController : MonoBehaviour
     public void ScanGround()
     {
         scanGroundCounter++;
-        // Scans the ground only every sixth frame and only while the state is RESTART_LEVEL;
+        // Scans the ground only every sixth frame and only while the state is GAME;
         // otherwise it returns early.
-        if (scanGroundCounter > 5 && GameController.gameStatesEnum == GameStatesEnum.RESTART_LEVEL)
+        if (scanGroundCounter > 5 && GameController.gameStatesEnum == GameStatesEnum.GAME)
         {
             scanGroundCounter = 0;
         }
@@ -838,9 +838,9 @@ public class PaperplaneController : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        // Collisions count only during the RESTART_LEVEL state and only once per flight, until
+        // Collisions count only during the GAME state and only once per flight, until
         // StartFlying or ResetBall clears collisionOccured.
-        if (GameController.gameStatesEnum != GameStatesEnum.RESTART_LEVEL)
+        if (GameController.gameStatesEnum != GameStatesEnum.GAME)
         {
             return;
         }

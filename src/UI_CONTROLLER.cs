@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+public enum RewardedAdsPopupTypeEnum {GAME_OVER, LEVEL_COMPLETED, DISTANCE_BONUS, OFFLINE_BONUS}
+
 public class UI_CONTROLLER : MonoBehaviour
 {
 	public static UI_CONTROLLER instance;
