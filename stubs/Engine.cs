@@ -90,8 +90,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Active in the hierarchy and not part of a prefab asset.</summary>
-		internal bool live
+		/// <summary>Host and tests too: active in the hierarchy and not part of a prefab asset.</summary>
+		public bool live
 		{
 			get
 			{

@@ -31,10 +31,12 @@ namespace UnityEngine
 		{
 			min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
 			max = -min;
+			Vector3 position = transform.position, scale = transform.lossyScale;
+			Quaternion rotation = transform.rotation;
 			for (int i = 0; i < 8; i++)
 			{
 				Vector3 corner = center + Vector3.Scale(size, new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f));
-				Vector3 p = transform.TransformPoint(corner);
+				Vector3 p = position + rotation * Vector3.Scale(scale, corner);
 				min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
 				max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
 			}
