@@ -405,10 +405,9 @@ namespace UnityEngine
 			{
 				more = co.routine.MoveNext();
 			}
-			catch (Exception e)
+			catch
 			{
 				co.done = true;
-				ExceptionDispatchInfo.Capture(e).Throw();
 				throw;
 			}
 			if (!more)
