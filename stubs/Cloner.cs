@@ -66,7 +66,7 @@ namespace UnityEngine
 
 		static bool Serialized(FieldInfo f)
 		{
-			return (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+			return !f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 		}
 
 		static object Copy(object value, Dictionary<object, object> map, bool engineOwned)
