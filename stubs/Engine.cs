@@ -60,8 +60,6 @@ namespace UnityEngine
 		/// <summary>Host only: an asset outside the scene, which never runs, collides or is hit.</summary>
 		public bool isPrefabAsset;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name, params Type[] componentTypes)
 		{
 			this.name = name;
@@ -192,17 +190,15 @@ namespace UnityEngine
 		internal bool done;
 	}
 
-	public class YieldInstruction { }
-
-	public class WaitForSeconds : YieldInstruction
+	public class WaitForSeconds
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForEndOfFrame : YieldInstruction { }
+	public class WaitForEndOfFrame { }
 
-	public class WaitForFixedUpdate : YieldInstruction { }
+	public class WaitForFixedUpdate { }
 
 	public class MonoBehaviour : Behaviour
 	{
