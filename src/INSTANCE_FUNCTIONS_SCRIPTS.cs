@@ -434,7 +434,10 @@ public class ObstaclesGenerator : MonoBehaviour
 				breakingMinimalDistance = false;
 				placementPos = CheckGenerationConditions_3();
 				if (breakingMinimalDistance)
+				{
+					newObject.SetActive(false);
 					return;
+				}
 
 				newObject.transform.localPosition = placementPos;
 				if (setRandomRotation)
@@ -854,10 +857,14 @@ public class ObstaclesGenerator : MonoBehaviour
 			archesList[i].SetActive(false);
 		}
 
+		// A coin collected here may since have been handed to another section by the pool, so only
+		// coins still on this section are hidden, and the list starts again.
 		for (int i = 0; i < coinsList.Count; i++)
 		{
-			coinsList[i].SetActive(false);
+			if (coinsList[i].transform.parent == transform)
+				coinsList[i].SetActive(false);
 		}
+		coinsList = new List<GameObject>();
 	}
 
 	/// <summary>

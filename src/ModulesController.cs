@@ -85,7 +85,6 @@ public class ModulesController : MonoBehaviour
 
 	public void CheckModules ()				// check if we need to generate new stuff in next to next module to the player
 	{
-		numberOfSettingsInLevel = 1;
 		float currentPasserDistance = GameController.instance.GetTraversedDistance ();
 
 		// Caps one call at 51 modules. If the cap is hit, the method returns before
@@ -117,6 +116,13 @@ public class ModulesController : MonoBehaviour
 				{
 					levelType = GetLevelType (GameController.instance.currentLevel, 0);
 					randomModuleNum = levelType;
+					// A combination entry is a level number: it is mapped to that level's theme,
+					// and the level's own call then sets its setting counts again.
+					if (numberOfSettingsInLevel > 1)
+					{
+						randomModuleNum = GetLevelType (levelType, 0);
+						GetLevelType (GameController.instance.currentLevel, 0);
+					}
 					if (randomModuleNum != 8)
 						GameController.instance.SetFog(false);
 
@@ -133,7 +139,7 @@ public class ModulesController : MonoBehaviour
 				{
 					// Moves to the next setting once the current one has used its share. This only
 					// happens in multi-setting levels, numbered 10 and up.
-					if(currentModuleInSetting >= numberOfModulesInSetting && numberOfSettingsInLevel > 1)
+					if(currentModuleInSetting >= numberOfModulesInSetting && currentSettingInLevel < numberOfSettingsInLevel - 1)
 					{
 						currentModuleInSetting = 0;
 						currentSettingInLevel ++;
@@ -143,8 +149,10 @@ public class ModulesController : MonoBehaviour
 							// A combination entry holds a level number from 1 to 9, not a pool
 							// index. Feeding it back through GetLevelType turns it into that
 							// level's theme. Every number in the tables is 1..9, so the zero check
-							// never fires for table values.
+							// never fires for table values. The level's own call then sets its
+							// setting counts again.
 							randomModuleNum = GetLevelType (randomModuleNum, 0);
+							GetLevelType (GameController.instance.currentLevel, currentSettingInLevel);
 						}
 
 						PlaceNextSettingWithTransition();
@@ -182,6 +190,8 @@ public class ModulesController : MonoBehaviour
 				currentSequence++;
 
 				randomModuleNum = GetLevelType (GameController.instance.currentLevel + 1, 0);
+				if (numberOfSettingsInLevel > 1)
+					randomModuleNum = GetLevelType (randomModuleNum, 0);
 				PlaceNextSettingWithTransition();
 
 

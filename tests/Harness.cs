@@ -75,6 +75,16 @@ public sealed class Game : IDisposable
 		t.position = Plane.transform.position + new Vector3(ahead, 0f, 0f) - new Vector3(0f, t.GetComponent<BoxCollider>()?.center.y ?? 0f, 0f);
 	}
 
+	/// <summary>Builds the track on as the plane's module count grows, until it holds the given number of modules.</summary>
+	public static void BuildTrackPast(int modules)
+	{
+		for (int m = 1; Modules.FlyModulesList.Count < modules; m++)
+		{
+			Plane.currentFlyModuleNum = m;
+			Modules.CheckModules();
+		}
+	}
+
 	public static object Call(object target, string method, params object[] args)
 	{
 		MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

@@ -48,6 +48,27 @@ public class JobTests
 			Assert.True(Game.Plane.currentFlyModuleNum > 20);
 			Assert.True(track.Count > 30);
 		}
+		// Level 10 combines level 1 and level 4: meadow modules, then snow ones, over many builds.
+		using (var game = new Game("currentLevel=10"))
+		{
+			game.Wait(0.1f);
+			Assert.Equal("meadow MODULE(Clone)", Game.Modules.FlyModulesList[0].name);
+			Game.BuildTrackPast(70);
+			Assert.Contains(Game.Modules.FlyModulesList, m => m != null && m.name == "snow MODULE(Clone)");
+		}
+		// A cave section placed again keeps its old crystal, so the new one finds no spaced spot;
+		// every crystal left standing is one the track keeps spacing from and hides.
+		using (var game = new Game("currentLevel=7"))
+		{
+			game.Wait(0.1f);
+			var section = Game.Modules.FlyModulesList[5].GetComponent<ObstaclesGenerator>();
+			for (int i = 0; i < 3; i++)
+			{
+				section.CleanGeneration(true);
+				section.MakeGeneration(0.5f, false);
+			}
+			Assert.All(Game.Live("crystal").Where(c => c.activeSelf && c.transform.parent.name == "Cave MODULE(Clone)"), c => Assert.Contains(c.transform, Game.Modules.lightCrystals));
+		}
 	}
 
 	[Fact]
@@ -116,6 +137,7 @@ public class JobTests
 		{
 			game.PerfectThrow();
 			var coins = Game.Live("COLLECTIBLE_coin");
+			Transform section = coins[0].transform.parent;
 			Game.PutAhead(coins[0].transform);
 			game.Wait(0.4f);
 			Game.PutAhead(coins[1].transform);
@@ -137,6 +159,19 @@ public class JobTests
 			Assert.True(Game.Plane.modelsArray[1].activeSelf);
 			Assert.False(Game.Plane.modelsArray[0].activeSelf);
 			Assert.Equal(1, Game.Controller.lampCollectedTimesNum);
+
+			// The collected coin goes back to the pool and another section takes it; placing the
+			// first section again leaves it standing there.
+			game.Wait(0.5f);
+			var other = Game.Modules.FlyModulesList.First(m => m.transform != section && m.GetComponent<ObstaclesGenerator>() != null).GetComponent<ObstaclesGenerator>();
+			for (int i = 0; i < 20 && !coins[0].activeSelf; i++)
+			{
+				other.CleanGeneration(true);
+				other.MakeGeneration(0.5f, false);
+			}
+			Assert.Equal(other.transform, coins[0].transform.parent);
+			section.GetComponent<ObstaclesGenerator>().CleanGeneration(true);
+			Assert.True(coins[0].activeSelf);
 		}
 	}
 

@@ -133,6 +133,15 @@ public class RuleTests
 			Assert.Equal(new[] { 1, 4, 7, 8 }, new[] { 0, 1, 2, 3 }.Select(s => (int)Game.Call(Game.Modules, "GetLevelType", 129, s)));
 			Assert.Equal(4, Game.Get<int>(Game.Modules, "numberOfSettingsInLevel"));
 		}
+		// Level 45 plays all three of its settings (levels 6, 7 and 8) in turn, and no fourth; then
+		// comes the theme of level 46's first setting, level 3.
+		using (var game = new Game("currentLevel=45"))
+		{
+			game.Wait(0.1f);
+			Game.BuildTrackPast(550);
+			var themes = Game.Modules.FlyModulesList.Where(m => m != null && m.name.Contains("MODULE")).Select(m => m.name).Distinct();
+			Assert.Equal(new[] { "canyon MODULE(Clone)", "Cave MODULE(Clone)", "Arabian MODULE(Clone)", "desert MODULE(Clone)" }, themes);
+		}
 	}
 
 	[Fact]
