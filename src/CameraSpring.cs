@@ -123,7 +123,7 @@ public class CameraSpring: MonoBehaviour
         }
 
         Vector3 tempVector = cameraFolowOffsetRotation - PaperplaneController.instance.transform.eulerAngles;
-        mainCamera.transform.eulerAngles = Vector3.Lerp (mainCamera.transform.eulerAngles, HandController.instance.positionPoint_2.eulerAngles, 2f * Time.deltaTime);
+        mainCamera.transform.rotation = Quaternion.Lerp (mainCamera.transform.rotation, HandController.instance.positionPoint_2.rotation, 2f * Time.deltaTime);
     }
 
     private void LerpCameraPositionFireMode(bool inFireMode = false)
@@ -174,9 +174,8 @@ public class CameraSpring: MonoBehaviour
         tempTarget.z = destinationPoint.z; 
 		mainCamera.transform.position = tempTarget;
 		
-		Vector3 transformedRot = mainCamera.transform.eulerAngles - HandController.instance.positionPoint_3.transform.eulerAngles;
-		// Closes 1/20 of the euler-angle gap per call, regardless of deltaTime.
-		mainCamera.transform.eulerAngles -= transformedRot/20;
+		// Closes 1/20 of the angle gap per call, the short way round, regardless of deltaTime.
+		mainCamera.transform.rotation = Quaternion.Lerp (mainCamera.transform.rotation, HandController.instance.positionPoint_3.transform.rotation, 1f/20);
 
         distanceFromCameraToDestinationPoint = mainCamera.transform.position - destinationPoint;
         }

@@ -127,7 +127,23 @@ public class JobTests
 			Assert.True(Game.Controller.mainCamera.transform.position.x > cameraX + 100f);
 			game.Wait(1f);
 			Assert.True(int.Parse(Game.Ui.textMetersProgress.text) > meters);
+			// Tilted a little up against a target a little down, the camera turns the short way.
+			CameraTurnsTheShortWay(Game.Controller.mainCamera.transform, 10f);
 		}
+		using (var game = new Game())
+		{
+			game.WeakThrow();
+			game.Wait(1f);
+			CameraTurnsTheShortWay(Game.Controller.mainCamera.transform, 12f);
+		}
+	}
+
+	static void CameraTurnsTheShortWay(Transform camera, float targetPitch)
+	{
+		camera.eulerAngles = new Vector3(-5f, 90f, 0f);
+		Engine.Frame(1f / 60f);
+		float gap = System.Math.Abs((camera.eulerAngles.x - targetPitch + 540f) % 360f - 180f);
+		Assert.InRange(gap, 0.01f, targetPitch + 4.99f);
 	}
 
 	[Fact]
