@@ -158,7 +158,7 @@ public class GameController : MonoBehaviour {
 			timeString = PlayerPrefs.GetString ("exitTime");
 			// DateTime ticks are 100 ns, so dividing by 10,000,000 gives whole seconds away.
 			// long.Parse throws if the stored text is not a number.
-			long resultTime = (DateTime.Now.Ticks - long.Parse (timeString)) / 10000000;
+			long resultTime = (DateTime.UtcNow.Ticks - long.Parse (timeString)) / 10000000;
 			UI_CONTROLLER.instance.ShowOfflinePopup (resultTime);
 		}
 		if (PlayerPrefs.HasKey ("currentCoins"))  {
@@ -655,14 +655,14 @@ public class GameController : MonoBehaviour {
 		} else {
 			if (PlayerPrefs.HasKey ("exitTime")) {
 				timeString = PlayerPrefs.GetString ("exitTime");
-				long resultTime = (DateTime.Now.Ticks - long.Parse (timeString)) / 10000000;
+				long resultTime = (DateTime.UtcNow.Ticks - long.Parse (timeString)) / 10000000;
 				UI_CONTROLLER.instance.ShowOfflinePopup (resultTime);
 			}
 		}
 	}
 
 	void SaveCoinsAndTime() {
-		PlayerPrefs.SetString ("exitTime", "" + DateTime.Now.Ticks);
+		PlayerPrefs.SetString ("exitTime", "" + DateTime.UtcNow.Ticks);
 		PlayerPrefs.SetString ("currentCoins", "" + moneyAmount);
 		PlayerPrefs.Save ();
 	}

@@ -654,12 +654,15 @@ public class PaperplaneController : MonoBehaviour
 
     /// <summary>
     /// true fades the hint out over 2 s; false fades it in over 1 s, shows it and schedules the
-    /// fade out 2.5 s later. Each call, in or out, increments the stored count.
+    /// fade out 2.5 s later. Each fade in increments the stored count.
     /// </summary>
     void StartTutorialFade(bool really)
     {
-        tutorialShownNumTimes++;
-        PlayerPrefs.SetInt("tutorialShownNumTimes", tutorialShownNumTimes);
+        if (!really)
+        {
+            tutorialShownNumTimes++;
+            PlayerPrefs.SetInt("tutorialShownNumTimes", tutorialShownNumTimes);
+        }
 
         Material mat = tutorialText.material;
 

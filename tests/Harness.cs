@@ -102,5 +102,5 @@ public sealed class Game : IDisposable
 	}
 
 	/// <summary>DateTime ticks of a moment the given seconds ago, as the game saves exitTime.</summary>
-	public static long TicksAgo(double seconds) { return DateTime.Now.AddSeconds(-seconds).Ticks; }
+	public static long TicksAgo(double seconds) { return DateTime.UtcNow.AddSeconds(-seconds).Ticks; }
 }
