@@ -156,9 +156,9 @@ public class GameController : MonoBehaviour {
 	void LoadSavedData() {
 		if (PlayerPrefs.HasKey ("exitTime")) {
 			timeString = PlayerPrefs.GetString ("exitTime");
-			// DateTime ticks are 100 ns, so dividing by 10,000,000 gives whole seconds away.
+			// DateTime ticks are 100 ns, so dividing by TicksPerSecond gives whole seconds away.
 			// long.Parse throws if the stored text is not a number.
-			long resultTime = (DateTime.UtcNow.Ticks - long.Parse (timeString)) / 10000000;
+			long resultTime = (DateTime.UtcNow.Ticks - long.Parse (timeString)) / TimeSpan.TicksPerSecond;
 			UI_CONTROLLER.instance.ShowOfflinePopup (resultTime);
 		}
 		if (PlayerPrefs.HasKey ("currentCoins"))  {
@@ -179,8 +179,7 @@ public class GameController : MonoBehaviour {
 			currentLevel = PlayerPrefs.GetInt ("currentLevel");
 		}
 		if (PlayerPrefs.HasKey ("perfectAngleWasHit")) {
-			int fff = PlayerPrefs.GetInt ("perfectAngleWasHit");
-			perfectAngleWasHit = fff == 1 ? true : false;
+			perfectAngleWasHit = PlayerPrefs.GetInt ("perfectAngleWasHit") == 1;
 		}
 		if (PlayerPrefs.HasKey ("lampCollectedTimesNum")) {
 			lampCollectedTimesNum = PlayerPrefs.GetInt ("lampCollectedTimesNum");
@@ -232,17 +231,15 @@ public class GameController : MonoBehaviour {
 	public void SetFog(bool forCave = false) {
 		
 		if (forCave) {
-			Color jjfjf;
+			Color caveFogColor;
+			ColorUtility.TryParseHtmlString ("#220001FF", out caveFogColor);
 
-			jjfjf = new Color ();
-			ColorUtility.TryParseHtmlString ("#220001FF", out jjfjf);
-
-			RenderSettings.fogColor = jjfjf;
+			RenderSettings.fogColor = caveFogColor;
 			RenderSettings.fogStartDistance = 300;
 		} else {
-			Color jjfjf1;
-			ColorUtility.TryParseHtmlString ("#00F4BCFF", out jjfjf1);
-			RenderSettings.fogColor = jjfjf1;
+			Color fogColor;
+			ColorUtility.TryParseHtmlString ("#00F4BCFF", out fogColor);
+			RenderSettings.fogColor = fogColor;
 			RenderSettings.fogStartDistance = 700;
 		}
 	}
@@ -291,8 +288,7 @@ public class GameController : MonoBehaviour {
 		fillRedBar.localScale = new Vector3 (5f * ratio, 1f, 1f);
 		// The ball marker moves linearly from x -339 to 345. Ratio 0.5 puts it at 3.
 		float topX = UItopStartX + (UItopEndX - UItopStartX) * ratio;
-		Vector2 vv = new Vector2 (topX, imageBallProgress.anchoredPosition.y);
-		imageBallProgress.anchoredPosition = vv;
+		imageBallProgress.anchoredPosition = new Vector2 (topX, imageBallProgress.anchoredPosition.y);
 	}
 
 	/// <summary>
@@ -323,8 +319,7 @@ public class GameController : MonoBehaviour {
 		if (ratio > 1f) {
 			ratio = 1f;
 		} 
-		Vector3 vv = new Vector3 (topX - 0.2f, imageBallPerfect.anchoredPosition3D.y, imageBallPerfect.anchoredPosition3D.z);
-		imageBallPerfect.anchoredPosition3D = vv;
+		imageBallPerfect.anchoredPosition3D = new Vector3 (topX - 0.2f, imageBallPerfect.anchoredPosition3D.y, imageBallPerfect.anchoredPosition3D.z);
 		UI_CONTROLLER.instance.textMetersBest.text = "" + Mathf.RoundToInt (bestResult/metersDivideRatio);
 		if (!PlayerPrefs.HasKey ("bestResult") || (PlayerPrefs.HasKey ("bestResult") && PlayerPrefs.GetInt("bestResult") < bestResult)) {
 			PlayerPrefs.SetInt ("bestResult", bestResult);
@@ -424,8 +419,7 @@ public class GameController : MonoBehaviour {
 			planeIsFlying = true;
 			HandController.instance.StartHoldingPlane ();
 			kickBar.StartFading ();
-			FadeAlpha fA = Upgrades.instance.gameObject.GetComponent<FadeAlpha> ();
-			fA.StartFading ();
+			Upgrades.instance.gameObject.GetComponent<FadeAlpha> ().StartFading ();
 
 			HandController.instance.StartHoldingPlane ();
 			GameController.gameStatesEnum = GameStatesEnum.GAME;
@@ -492,7 +486,7 @@ public class GameController : MonoBehaviour {
 				result.y = 0f;
 			}
 			lastResult = Mathf.RoundToInt (GetTraversedDistance() / metersDivideRatio);
-			bestResultMarkText.text = "" + Mathf.RoundToInt((lastResult));
+			bestResultMarkText.text = "" + lastResult;
 		} else {
 			result.x = bestResult;
 			result.z = -10.21f;
@@ -531,8 +525,7 @@ public class GameController : MonoBehaviour {
 		}
 		GameObject currentModule = ModulesController.instance.FlyModulesList[PaperplaneController.instance.currentFlyModuleNum];
 		float dist = Vector3.Distance (groundDummy.transform.position, currentModule.transform.position);
-		int y = PaperplaneController.instance.currentFlyModuleNum;
-		traversedDistance = dist + ModulesController.instance.moduleLength * y;
+		traversedDistance = dist + ModulesController.instance.moduleLength * PaperplaneController.instance.currentFlyModuleNum;
 		return traversedDistance;
 	}
 	/// <summary>
@@ -569,14 +562,14 @@ public class GameController : MonoBehaviour {
 		UI_CONTROLLER.instance.ShowLevelCompletePopup ();
 	}
 
-	void ShowMilestoneFireworks(bool really = true) {
+	void ShowMilestoneFireworks(bool show = true) {
 		for (int i = 0; i < milestoneFireworks.Length; i++) {
-			milestoneFireworks [i].gameObject.SetActive (really);
-			if (really) {
+			milestoneFireworks [i].gameObject.SetActive (show);
+			if (show) {
 				milestoneFireworks[i].Play ();
 			}
 		}
-		if (really) {
+		if (show) {
 			StartCoroutine (StopMilestoneFireworks ());
 		}
 	}
@@ -655,7 +648,7 @@ public class GameController : MonoBehaviour {
 		} else {
 			if (PlayerPrefs.HasKey ("exitTime")) {
 				timeString = PlayerPrefs.GetString ("exitTime");
-				long resultTime = (DateTime.UtcNow.Ticks - long.Parse (timeString)) / 10000000;
+				long resultTime = (DateTime.UtcNow.Ticks - long.Parse (timeString)) / TimeSpan.TicksPerSecond;
 				UI_CONTROLLER.instance.ShowOfflinePopup (resultTime);
 			}
 		}
