@@ -107,12 +107,9 @@ public class PaperplaneController : MonoBehaviour
         ShowTrails(false);
         ShowFIRETrails(false);
 
-        var auxEmissionModule = circleParticles.GetComponent<ParticleSystem>();
-        circlesParticlesVelocity = auxEmissionModule.velocityOverLifetime;
-        ParticleSystem auxEmissionModule_2 = windParticles.GetComponent<ParticleSystem>();
-        windParticlesVelocity = auxEmissionModule_2.velocityOverLifetime;
-        ParticleSystem auxEmissionModule_3 = linesParticles.GetComponent<ParticleSystem>();
-        linesParticlesVelocity = auxEmissionModule_3.velocityOverLifetime;
+        circlesParticlesVelocity = circleParticles.GetComponent<ParticleSystem>().velocityOverLifetime;
+        windParticlesVelocity = windParticles.GetComponent<ParticleSystem>().velocityOverLifetime;
+        linesParticlesVelocity = linesParticles.GetComponent<ParticleSystem>().velocityOverLifetime;
 
 
         firemodeSparksParticles.gameObject.SetActive(false);
@@ -145,9 +142,9 @@ public class PaperplaneController : MonoBehaviour
         // FOV over that time.
         if (cameraFieldOfViewIsChanging)
         {
-            Vector3 camRotationVector = new Vector3(15.5f, -1.5f, 0);
-            mainCamera.transform.position += camRotationVector * Time.deltaTime;
-            mainCamera.GetComponent<Camera>().fieldOfView += 70.5f * Time.deltaTime;
+            Vector3 camDriftVector = new Vector3(15.5f, -1.5f, 0);
+            mainCamera.transform.position += camDriftVector * Time.deltaTime;
+            mainCamera.fieldOfView += 70.5f * Time.deltaTime;
         }
         
         if (!isFlying) return;
@@ -554,7 +551,7 @@ public class PaperplaneController : MonoBehaviour
 
     public void CameraAngleLi_2(float newVal)
     {
-        mainCamera.GetComponent<Camera>().fieldOfView = newVal;
+        mainCamera.fieldOfView = newVal;
     }
 
     IEnumerator RestoreCameraAngle()
@@ -563,7 +560,7 @@ public class PaperplaneController : MonoBehaviour
 
         cameraFieldOfViewIsChanging = false;
 
-        iTween.ValueTo(this.gameObject, iTween.Hash("name", "CameraAngle_2", "from", mainCamera.GetComponent<Camera>().fieldOfView, "to", 60f, "time", 0.8f,
+        iTween.ValueTo(this.gameObject, iTween.Hash("name", "CameraAngle_2", "from", mainCamera.fieldOfView, "to", 60f, "time", 0.8f,
            "onupdatetarget", this.gameObject, "onupdate", "CameraAngleLi_2", "easetype", iTween.EaseType.easeOutExpo));
     }
 
@@ -656,9 +653,9 @@ public class PaperplaneController : MonoBehaviour
     /// true fades the hint out over 2 s; false fades it in over 1 s, shows it and schedules the
     /// fade out 2.5 s later. Each fade in increments the stored count.
     /// </summary>
-    void StartTutorialFade(bool really)
+    void StartTutorialFade(bool fadeOut)
     {
-        if (!really)
+        if (!fadeOut)
         {
             tutorialShownNumTimes++;
             PlayerPrefs.SetInt("tutorialShownNumTimes", tutorialShownNumTimes);
@@ -666,7 +663,7 @@ public class PaperplaneController : MonoBehaviour
 
         Material mat = tutorialText.material;
 
-        if (really)
+        if (fadeOut)
         {
             iTween.ValueTo(gameObject, iTween.Hash("name", "fadeAlpha", "from", 1f, "to", 0.0f, "time", 2.0f,
                 "onupdatetarget", gameObject, "onupdate", new System.Action<object>((newVal) =>
@@ -743,33 +740,33 @@ public class PaperplaneController : MonoBehaviour
         }
     }
 
-    void ShowFIRETrails(bool really)
+    void ShowFIRETrails(bool show)
     {
         for (int i = 0; i < FireTrailsArrayPaperplane.Length; i++)
         {
-            FireTrailsArrayPaperplane[i].GetComponent<TrailRenderer>().enabled = really;
-            if (really)
+            FireTrailsArrayPaperplane[i].GetComponent<TrailRenderer>().enabled = show;
+            if (show)
             {
                 FireTrailsArrayPaperplane[i].GetComponent<TrailRenderer>().Clear();
             }
         }
 
-        windParticles.SetActive(really);
-        linesParticles.SetActive(really);
-        circleParticles.SetActive(really);
-        trianglesParticles.SetActive(really);
+        windParticles.SetActive(show);
+        linesParticles.SetActive(show);
+        circleParticles.SetActive(show);
+        trianglesParticles.SetActive(show);
     }
 
-    void ShowTrails(bool really)
+    void ShowTrails(bool show)
     {
         // While the carpet is active the paper plane trails are left untouched.
         if (carpetIsActive) return;
 
         for (int i = 0; i < trailsArrayPaperplaneSimple.Length; i++)
         {
-            trailsArrayPaperplaneSimple[i].GetComponent<TrailRenderer>().enabled = really;
+            trailsArrayPaperplaneSimple[i].GetComponent<TrailRenderer>().enabled = show;
             // Clearing on enable stops the trail drawing a streak from where it was hidden.
-            if (really)
+            if (show)
             {
                 trailsArrayPaperplaneSimple[i].GetComponent<TrailRenderer>().Clear();
             }
@@ -928,8 +925,7 @@ public class PaperplaneController : MonoBehaviour
             iTween.RotateTo(gameObject, iTween.Hash("rotation", new Vector3(0.0f, 0, 0.0f), "time", 0.1f,
                 "name", "rotationGroundHit", "easeType", "easeOutSine"));
 
-            Animator an = modelsArray[1].GetComponent<Animator>();
-            an.SetTrigger("STOP");
+            modelsArray[1].GetComponent<Animator>().SetTrigger("STOP");
         }
         else if (Random.Range(0,2) > 0)
         {
@@ -963,13 +959,13 @@ public class PaperplaneController : MonoBehaviour
 
             Debug.Log("COIN COLLECT = " + posZ);
 
-            Vector3 posVectorAux = other.transform.GetChild(0).transform.localPosition;
+            Vector3 posVectorAux = other.transform.GetChild(0).localPosition;
             posVectorAux.z = posZ * 1.2f * 30;
-            other.transform.GetChild(0).transform.localPosition = posVectorAux;
+            other.transform.GetChild(0).localPosition = posVectorAux;
 
             other.transform.GetComponent<Animator>().SetTrigger("COLLECT");
 
-            StartCoroutine(HideCoindWait(other.transform));
+            StartCoroutine(HideCoinWait(other.transform));
         }
 
         // The lamp name must match exactly; it triggers a barrel roll, a spiral trail and the
@@ -995,8 +991,7 @@ public class PaperplaneController : MonoBehaviour
         {
             rotationZFlyOffset += 55.0f;
 
-            Vector3 auxV = new Vector3(20, 0, 0);
-            movementVector += auxV;
+            movementVector += new Vector3(20, 0, 0);
 
             planeMakingBarrel = true;
             RotateBarrel();
@@ -1007,7 +1002,7 @@ public class PaperplaneController : MonoBehaviour
         }
     }
 
-    IEnumerator HideCoindWait(Transform coinTransform)
+    IEnumerator HideCoinWait(Transform coinTransform)
     {
         yield return new WaitForSeconds(2.0f);
         coinTransform.gameObject.SetActive(false);
@@ -1024,8 +1019,7 @@ public class PaperplaneController : MonoBehaviour
         carpetIsActive = true;
         SetTrailsTime();
 
-        Animator an = modelsArray[1].GetComponent<Animator>();
-        an.SetTrigger("FLY");
+        modelsArray[1].GetComponent<Animator>().SetTrigger("FLY");
     }
 
     IEnumerator RemoveSpiral()
