@@ -122,7 +122,6 @@ public class CameraSpring: MonoBehaviour
             }
         }
 
-        Vector3 tempVector = cameraFolowOffsetRotation - PaperplaneController.instance.transform.eulerAngles;
         mainCamera.transform.rotation = Quaternion.Lerp (mainCamera.transform.rotation, HandController.instance.positionPoint_2.rotation, 2f * Time.deltaTime);
     }
 
@@ -159,9 +158,6 @@ public class CameraSpring: MonoBehaviour
         // slower), and Lerp clamps it there.
         cameraFlyDeflexion = 100;
 		Vector3 distanceVector = destinationPoint - mainCamera.transform.position;
-		Vector3 normDistanceVector = destinationPoint - mainCamera.transform.position;
-
-		float normalizedDistance = normDistanceVector.magnitude;
 		
 		Vector3 tempTarget = Vector3.Lerp (mainCamera.transform.position, destinationPoint, cameraFlyDeflexion * Time.deltaTime);
 
@@ -175,7 +171,7 @@ public class CameraSpring: MonoBehaviour
 		mainCamera.transform.position = tempTarget;
 		
 		// Closes 1/20 of the angle gap per call, the short way round, regardless of deltaTime.
-		mainCamera.transform.rotation = Quaternion.Lerp (mainCamera.transform.rotation, HandController.instance.positionPoint_3.transform.rotation, 1f/20);
+		mainCamera.transform.rotation = Quaternion.Lerp (mainCamera.transform.rotation, HandController.instance.positionPoint_3.rotation, 1f/20);
 
         distanceFromCameraToDestinationPoint = mainCamera.transform.position - destinationPoint;
         }

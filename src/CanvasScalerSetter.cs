@@ -21,13 +21,10 @@ public class CanvasScalerSetter : MonoBehaviour
 
 	void Start () 
 	{
-		int w = 0;
-		int h = 0;
-		
 		// Screen.currentResolution is the display's resolution, which can differ from the game
 		// window size.
-		w = Screen.currentResolution.width;
-		h = Screen.currentResolution.height;
+		int w = Screen.currentResolution.width;
+		int h = Screen.currentResolution.height;
 		
 		resolutionType = GetRT (w, h);
 
@@ -90,14 +87,14 @@ public class CanvasScalerSetter : MonoBehaviour
         // exact case returns NONE.
         switch ((int)(tempResolutionValue*100))
         {
-            case (int)(46): return ResolutionType.RT_X_V; // 0,458
-            case (int)(56): return ResolutionType.RT_9_16; // 0,56
-            case (int)(75): return ResolutionType.RT_3_4; // 0,75
-            case (int)(66): return ResolutionType.RT_2_3; // 0.666
-            case (int)(177): return ResolutionType.RT_16_9; // 1,777
-            case (int)(133): return ResolutionType.RT_4_3; // 1,333
-            case (int)(150): return ResolutionType.RT_3_2; // 1,5
-            case (int)(216): return ResolutionType.RT_X; // 2,16
+            case 46: return ResolutionType.RT_X_V; // 0,458
+            case 56: return ResolutionType.RT_9_16; // 0,56
+            case 75: return ResolutionType.RT_3_4; // 0,75
+            case 66: return ResolutionType.RT_2_3; // 0.666
+            case 177: return ResolutionType.RT_16_9; // 1,777
+            case 133: return ResolutionType.RT_4_3; // 1,333
+            case 150: return ResolutionType.RT_3_2; // 1,5
+            case 216: return ResolutionType.RT_X; // 2,16
         }
 
         return ResolutionType.NONE;

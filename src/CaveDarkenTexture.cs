@@ -23,8 +23,7 @@ public class CaveDarkenTexture : MonoBehaviour
         }
 
         darkMeshRenderer = gameObject.GetComponent<MeshRenderer> ();
-		Material tempMaterial = darkMeshRenderer.material;
-		darkColor = tempMaterial.color;
+		darkColor = darkMeshRenderer.material.color;
 		// Starts fully transparent until StartWorking.
 		darkColor.a =  0;
 		darkMeshRenderer.material.color = darkColor;
@@ -73,8 +72,7 @@ public class CaveDarkenTexture : MonoBehaviour
             {
                 // Alpha is the overlay-to-plane distance divided by 905, so 452.5 units gives 0.5.
                 // Values outside 0..1 are passed to the colour unchanged.
-                float tempX = (transform.position.x - PaperplaneController.instance.transform.position.x) / distanceX;
-                darkColor.a = tempX;
+                darkColor.a = (transform.position.x - PaperplaneController.instance.transform.position.x) / distanceX;
 				darkMeshRenderer.material.color = darkColor;
 				
 				if (ModulesController.instance.endOfCaveX > 0)

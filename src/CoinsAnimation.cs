@@ -47,7 +47,7 @@ public class CoinsAnimation : MonoBehaviour
 
     public void StartAnimation()
     {
-        Debug.Log("Coins StartAnimation()" + numCoins + "");
+        Debug.Log("Coins StartAnimation()" + numCoins);
         // Time scale stays at 2.5 for the whole burst and is set back to 1 only after the last
         // phase of MoveCoinsWait.
         GameController.instance.SetTimeScale(2.5f);
@@ -72,13 +72,11 @@ public class CoinsAnimation : MonoBehaviour
             coinsPool[i].transform.position = position_1.position;
             coinsPool[i].SetActive(true);
 
-            float x = UnityEngine.Random.Range(minHeight, maxHeight_2);
-            float y = UnityEngine.Random.Range(minWidth, maxWidth);
+            float height = UnityEngine.Random.Range(minHeight, maxHeight_2);
+            float width = UnityEngine.Random.Range(minWidth, maxWidth);
             
-            // The value drawn from the height range goes to y, and the one from the width range
-            // goes to x.
-            tempMove.x = y;
-            tempMove.y = x;
+            tempMove.x = width;
+            tempMove.y = height;
             tempMove /= 202;            
             coinsMovements[i] = tempMove;
 

@@ -65,8 +65,7 @@ public class TrailsChangeSize : MonoBehaviour
 	/// </summary>
 	void GenerateNewTarget(int targetNum)
 	{
-		float v = Random.Range(minSize, maxSize);
-		sizeTargetsArray[targetNum] = v;
+		sizeTargetsArray[targetNum] = Random.Range(minSize, maxSize);
 
 		if(sizeTargetsArray[targetNum] > trailsArray[targetNum].time)
 		{
