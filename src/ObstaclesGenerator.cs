@@ -234,13 +234,13 @@ public class ObstaclesGenerator : MonoBehaviour
 			Vector3 placementPos = CheckGenerationConditions_2();
 			if (breakingMinimalDistance)
 				continue;
-			int numTryder = 0;
+			int numTry = 0;
 			// Up to 5 more picks are tried to avoid a recent type; after that the last pick is
 			// used even if it repeats.
 			int numTypePool = UnityEngine.Random.Range(0, obstaclesPools.Length);
-			while (IsRepetitiveObstacle(numTypePool) && numTryder<5)
+			while (IsRepetitiveObstacle(numTypePool) && numTry<5)
 			{
-				numTryder++;
+				numTry++;
 				numTypePool = UnityEngine.Random.Range(0, obstaclesPools.Length);
 			}
 			generationListTypes.Add(numTypePool);
@@ -298,7 +298,6 @@ public class ObstaclesGenerator : MonoBehaviour
 	{
 		for (int i = 0; i < obstaclesList.Count; i++)
 		{
-			float tempFloat = Vector3.Distance(gatesPosition, obstaclesList[i].transform.position);
 			if (Vector3.Distance(gatesPosition, obstaclesList[i].transform.position) < 110.0f)
 			{
 				obstaclesList[i].gameObject.SetActive(false);
@@ -705,8 +704,6 @@ public class ObstaclesGenerator : MonoBehaviour
 		placementPos.x = UnityEngine.Random.Range(minX, maxX);
 		placementPos.z = UnityEngine.Random.Range(minZ, maxZ);
 
-		bool break_if_repetitive = false;
-		int safe_counter_value = 0;
 		numTry--;
 		if (numTry < 1)
 			return placementPos;
@@ -732,7 +729,6 @@ public class ObstaclesGenerator : MonoBehaviour
 		for (int i = 0; i < obstaclesList.Count; i++)
 		{
 			float tempMax = Vector3.Distance(placementPos, obstaclesList[i].transform.position);
-			string text = "maximalDistance " + i + " " + tempMax;
 			string typeName = GetObstacleTypeName(obstaclesList[i]);
 			sameTypeBool = typeName == GetObstacleTypeName(newObject);
 
@@ -763,7 +759,6 @@ public class ObstaclesGenerator : MonoBehaviour
 		for (int i = 0; i < obstaclesList.Count; i++)
 		{
 			float tempMin = Vector3.Distance(placementPos, obstaclesList[i].transform.position);
-			string text = "minimalDistance " + i + " " + tempMin + " " + placementPos;
 
 			if (tempMin < minimalDistance)
 			{

@@ -54,18 +54,17 @@ public class UI_CONTROLLER : MonoBehaviour
 	}
 
 	/// <summary>
-	/// really = true hides END_level_TOP and turns the next-level number red; false shows the badge
-	/// and turns the number white.
+	/// hideBadge = true hides END_level_TOP and turns the next-level number red; false shows the
+	/// badge and turns the number white.
 	/// </summary>
-	public void SetEndLevelTopBadge(bool really = true)
+	public void SetEndLevelTopBadge(bool hideBadge = true)
 	{
-		END_level_TOP.SetActive(!really);
+		END_level_TOP.SetActive(!hideBadge);
 
 
-		if(really)
+		if(hideBadge)
 		{
 			Color c;
-			c = new Color();
 			ColorUtility.TryParseHtmlString("#FF0000FF", out c);
 			textNextLevel.color = c;
 		}

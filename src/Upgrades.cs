@@ -137,9 +137,7 @@ public class Upgrades : MonoBehaviour
 	
 	int IncreasePrice(float previousPrice)
 	{
-		int price1 = Mathf.RoundToInt(previousPrice * 1.25f);
-
-		return price1;
+		return Mathf.RoundToInt(previousPrice * 1.25f);
 	}
 
 	/// <summary>
@@ -275,7 +273,6 @@ public class Upgrades : MonoBehaviour
             normalButtons[0].SetActive(false);
 
 			Color c;
-			c = new Color();
 			ColorUtility.TryParseHtmlString ("#7f7f7fFF", out c);
 			textLevel_1.color = c;
 
@@ -293,7 +290,6 @@ public class Upgrades : MonoBehaviour
             normalButtons[1].SetActive(false);
 
 			Color c;
-			c = new Color();
 			ColorUtility.TryParseHtmlString ("#7f7f7fFF", out c);
 			textLevel_2.color = c;			
 		}
@@ -310,7 +306,6 @@ public class Upgrades : MonoBehaviour
             normalButtons[2].SetActive(false);
 
 			Color c;
-			c = new Color();
 			ColorUtility.TryParseHtmlString ("#7f7f7fFF", out c);
 			textLevel_3.color = c;
 
