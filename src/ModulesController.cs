@@ -697,7 +697,7 @@ public class ModulesController : MonoBehaviour
 		string[] original = {"1", "2", "3", "4", "5", "6", "7", "8", "9"}; 
 	    string combinationsString = string.Empty;
 		int counter = 0;
-		var combos = GetPermutations(original, 4);  // get all possible 4-card combinations 
+		var combos = GetCombinations(original, 4);  // get all possible 4-card combinations 
 
 		List <string> output = new List<string> ();
 
@@ -713,7 +713,7 @@ public class ModulesController : MonoBehaviour
 				counter ++;
 	     }
 
-			string[] firstThreads = new string[counter];
+			string[] shuffledCombinations = new string[counter];
 			List <int> poolList = new List<int> ();
 			for (int i = 0; i < counter; i ++)
 			{
@@ -723,13 +723,13 @@ public class ModulesController : MonoBehaviour
 			for (int i = 0; i < counter; i ++)
 			{
 				int randomNum = Random.Range (0 , poolList.Count);
-				firstThreads [poolList[randomNum]] = output [i];
+				shuffledCombinations [poolList[randomNum]] = output [i];
 				poolList.RemoveAt (randomNum);
 			}
 
-			for (int i = 0; i < firstThreads.Length; i ++)
+			for (int i = 0; i < shuffledCombinations.Length; i ++)
 			{
-				combinationsString += "combinationsArray["+i+"]=new Combination_4("+firstThreads[i][0]+", "+firstThreads[i][2]+", "+firstThreads[i][4]+", "+firstThreads[i][6]+");\n";
+				combinationsString += "combinationsArray["+i+"]=new Combination_4("+shuffledCombinations[i][0]+", "+shuffledCombinations[i][2]+", "+shuffledCombinations[i][4]+", "+shuffledCombinations[i][6]+");\n";
 			}
 
 			combinationsString += "Total number "+counter;
@@ -740,17 +740,17 @@ public class ModulesController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Yields the ordered subsets of size count, taking items only after the current one. Each set
-	/// is therefore produced once in ascending order rather than as every permutation.
+	/// Yields the subsets of size count, taking items only after the current one, so each set is
+	/// produced once, in ascending order.
 	/// </summary>
-	IEnumerable<IEnumerable<T>> GetPermutations<T>(IEnumerable<T> items, int count) 
+	IEnumerable<IEnumerable<T>> GetCombinations<T>(IEnumerable<T> items, int count) 
 	{
 	    int i = 0;
 	    foreach(var item in items)  {
 	        if(count == 1)
 	            yield return new T[] { item };
 	        else  {
-	            foreach(var result in GetPermutations(items.Skip(i + 1), 
+	            foreach(var result in GetCombinations(items.Skip(i + 1), 
 	                                                  count - 1))
 	                yield return new T[] { item }.Concat(result);
 	        }
